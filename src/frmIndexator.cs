@@ -10,7 +10,7 @@ using Lucene.Net.Documents;
 
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.Analysis.RU;
+using Lucene.Net.Analysis.Ru;
 using Lucene.Net.Index;
 using Lucene.Net.QueryParsers;
 using Lucene.Net.Search;
@@ -667,10 +667,10 @@ namespace Indexator
 			this.countTotal=0;
 			this.countSkipped=0;
 			this.enableControls(false);
-			// The final true argument makes Lucene create the index, replacing any index already
+			// OpenMode CREATE makes Lucene create the index, replacing any index already
 			// in that folder, so every rebuild starts empty and folders missing from the list drop
 			// out of the index; the index folder is taken from the combo box text.
-			this.indexWriter = new Lucene.Net.Index.IndexWriter(this.cbIndex.Text, new RussianAnalyzer(), true); //создаем или пересоздаем индексный каталог для переиндексации
+			this.indexWriter = new Lucene.Net.Index.IndexWriter(Lucene.Net.Store.FSDirectory.Open(this.cbIndex.Text), new IndexWriterConfig(Lucene.Net.Util.LuceneVersion.LUCENE_48, new RussianAnalyzer(Lucene.Net.Util.LuceneVersion.LUCENE_48)) { OpenMode=OpenMode.CREATE }); //создаем или пересоздаем индексный каталог для переиндексации
 			for(int n=0; n<this.lvDocDirs.Items.Count;n++)
 			{
 				this.status(this.lvDocDirs.Items[n].Text);
@@ -688,10 +688,10 @@ namespace Indexator
 				}
 				
 			}
-			// Optimize merges segments before Close; both must run after the loop so the writer is
+			// ForceMerge merges segments before Dispose; both must run after the loop so the writer is
 			// released even when some folders failed.
-			this.indexWriter.Optimize();
-			this.indexWriter.Close();
+			this.indexWriter.ForceMerge(1);
+			this.indexWriter.Dispose();
 			this.status("Переиндексирование завершено");
 			string s="Переиндексирование завершено\nБайт = " + this.bytesTotal.ToString () +"\nФайлов " + this.countTotal+ "\nПропущено " + this.countSkipped;
 			MessageBox.Show(s);
@@ -733,19 +733,19 @@ namespace Indexator
 			// Name and content are stored, indexed and tokenized so they can be searched word by
 			// word; fullname is stored and indexed but not tokenized, so it only matches as a
 			// whole path.
-			doc.Add(new Lucene.Net.Documents.Field ("name", fi.Name, true,true,true));
-			doc.Add(new Lucene.Net.Documents.Field ("fullname", fi.FullName, true,true,false));
-			// DateField strings sort in time order, which keeps keyword range queries on dates
+			doc.Add(new Lucene.Net.Documents.TextField ("name", fi.Name, Field.Store.YES));
+			doc.Add(new Lucene.Net.Documents.StringField ("fullname", fi.FullName, Field.Store.YES));
+			// DateTools strings sort in time order, which keeps keyword range queries on dates
 			// usable.
-			doc.Add(Field.Keyword("created", DateField.DateToString (fi.CreationTime)));
+			doc.Add(new StringField("created", DateTools.DateToString (fi.CreationTime, DateResolution.MILLISECOND), Field.Store.YES));
 			// Add the last modified date of the file a field named "modified".  Use a
-			// Keyword field, since we're interested in exactly matching entire field values.
-			doc.Add(Field.Keyword("modified",DateField.DateToString(fi.LastWriteTime )));
-			doc.Add(Field.Keyword ("length",fi.Length.ToString()));
-			doc.Add(Field.Keyword ("extension",fi.Extension));
+			// StringField, since we're interested in exactly matching entire field values.
+			doc.Add(new StringField("modified",DateTools.DateToString(fi.LastWriteTime, DateResolution.MILLISECOND), Field.Store.YES));
+			doc.Add(new StringField ("length",fi.Length.ToString(), Field.Store.YES));
+			doc.Add(new StringField ("extension",fi.Extension, Field.Store.YES));
 			// Add the text extracted from the file to a field named "content".
 			string sext = Common.DefaultParser.Extract(fi.FullName);
-			doc.Add(new Lucene.Net.Documents.Field ("content",sext,true,true,true));
+			doc.Add(new Lucene.Net.Documents.TextField ("content",sext,Field.Store.YES));
 			this.indexWriter.AddDocument(doc);
 		}
 	}

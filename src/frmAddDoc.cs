@@ -1,0 +1,149 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Common;
+
+namespace Indexator
+{
+	/// <summary>
+	/// Asks for a folder of documents and its comment and adds it to an index.
+	/// </summary>
+	public class frmAddDoc : System.Windows.Forms.Form
+	{
+		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.TextBox tbFolder;
+		private System.Windows.Forms.Button btnBrowse;
+		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.TextBox tbComment;
+		private System.Windows.Forms.Button btnOK;
+		private System.Windows.Forms.Button btnCancel;
+
+		Common.IndexFolder ifold;
+		/// <summary>
+		/// The new folder of documents, set when the dialog closes with OK.
+		/// </summary>
+		public Common.Folder fold=null;
+
+		public frmAddDoc(IndexFolder ifold)
+		{
+			InitializeComponent();
+			this.ifold=ifold;
+		}
+
+		#region Windows Form Designer generated code
+		private void InitializeComponent()
+		{
+			this.label1 = new System.Windows.Forms.Label();
+			this.tbFolder = new System.Windows.Forms.TextBox();
+			this.btnBrowse = new System.Windows.Forms.Button();
+			this.label2 = new System.Windows.Forms.Label();
+			this.tbComment = new System.Windows.Forms.TextBox();
+			this.btnOK = new System.Windows.Forms.Button();
+			this.btnCancel = new System.Windows.Forms.Button();
+			this.SuspendLayout();
+			// 
+			// label1
+			// 
+			this.label1.Location = new System.Drawing.Point(8, 16);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(96, 20);
+			this.label1.TabIndex = 0;
+			this.label1.Text = "Папка";
+			// 
+			// tbFolder
+			// 
+			this.tbFolder.Location = new System.Drawing.Point(104, 16);
+			this.tbFolder.Name = "tbFolder";
+			this.tbFolder.Size = new System.Drawing.Size(328, 20);
+			this.tbFolder.TabIndex = 1;
+			// 
+			// btnBrowse
+			// 
+			this.btnBrowse.Location = new System.Drawing.Point(440, 14);
+			this.btnBrowse.Name = "btnBrowse";
+			this.btnBrowse.Size = new System.Drawing.Size(32, 23);
+			this.btnBrowse.TabIndex = 2;
+			this.btnBrowse.Text = "...";
+			this.btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
+			// 
+			// label2
+			// 
+			this.label2.Location = new System.Drawing.Point(8, 48);
+			this.label2.Name = "label2";
+			this.label2.Size = new System.Drawing.Size(96, 20);
+			this.label2.TabIndex = 3;
+			this.label2.Text = "Примечание";
+			// 
+			// tbComment
+			// 
+			this.tbComment.Location = new System.Drawing.Point(104, 48);
+			this.tbComment.Name = "tbComment";
+			this.tbComment.Size = new System.Drawing.Size(368, 20);
+			this.tbComment.TabIndex = 4;
+			// 
+			// btnOK
+			// 
+			this.btnOK.Location = new System.Drawing.Point(312, 88);
+			this.btnOK.Name = "btnOK";
+			this.btnOK.Size = new System.Drawing.Size(72, 23);
+			this.btnOK.TabIndex = 5;
+			this.btnOK.Text = "OK";
+			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+			// 
+			// btnCancel
+			// 
+			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.btnCancel.Location = new System.Drawing.Point(400, 88);
+			this.btnCancel.Name = "btnCancel";
+			this.btnCancel.Size = new System.Drawing.Size(72, 23);
+			this.btnCancel.TabIndex = 6;
+			this.btnCancel.Text = "Отмена";
+			// 
+			// frmAddDoc
+			// 
+			this.AcceptButton = this.btnOK;
+			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.CancelButton = this.btnCancel;
+			this.ClientSize = new System.Drawing.Size(480, 125);
+			this.Controls.AddRange(new System.Windows.Forms.Control[] {
+																		  this.btnCancel,
+																		  this.btnOK,
+																		  this.tbComment,
+																		  this.label2,
+																		  this.btnBrowse,
+																		  this.tbFolder,
+																		  this.label1});
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "frmAddDoc";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "Папка с документами";
+			this.ResumeLayout(false);
+
+		}
+		#endregion
+
+		private void btnBrowse_Click(object sender, System.EventArgs e)
+		{
+			FolderBrowserDialog f=new FolderBrowserDialog();
+			f.SelectedPath=this.tbFolder.Text;
+			if( f.ShowDialog(this)==DialogResult.OK ) this.tbFolder.Text=f.SelectedPath;
+		}
+
+		private void btnOK_Click(object sender, System.EventArgs e)
+		{
+			if(this.tbFolder.Text.Trim().Length==0)
+			{
+				MessageBox.Show("Укажите папку с документами");
+				return;
+			}
+			fold=new Folder();
+			fold.Path=this.tbFolder.Text;
+			fold.Comment=this.tbComment.Text;
+			ifold.DocFolders.Add(fold);
+			this.DialogResult=DialogResult.OK;
+		}
+	}
+}
