@@ -425,13 +425,13 @@ namespace Indexator
 			int j=cbIndex.SelectedIndex;
 			if(DelIndex(cbIndex.SelectedItem.ToString()))
 			{
-				// The config entry is removed only when the folder was deleted from disk; the
-				// combo box item is removed either way.
+				// The config entry and the combo box item are removed only when the folder was
+				// deleted from disk, so that both lists keep the same order.
 				curIfolder.DocFolders.Clear();
 				cfg.IndexFolders.RemoveAt(j);
 				cfg.isDirty=true;
+				cbIndex.Items.RemoveAt(cbIndex.SelectedIndex);
 			}
-			cbIndex.Items.RemoveAt(cbIndex.SelectedIndex);
 			btnDelIndex.Enabled=false;
 
 		}
@@ -543,6 +543,7 @@ namespace Indexator
 			{
 				Common.Folder f=(Common.Folder)(fi.DocFolders[i]);
 				ListViewItem li=lvDocDirs.Items.Add( f.Path);
+				li.SubItems.Add(f.Comment);
 				li.Tag=f;
 				if(f.IsIndexed) li.Checked=true;
 			}
@@ -596,6 +597,7 @@ namespace Indexator
 			ListViewItem li=lvDocDirs.Items.Add( f.fold.Path);
 			li.SubItems.Add(f.fold.Comment);
 			li.Tag=f.fold;
+			btnIndex(true);
 			this.cfg.isDirty=true;
 		}
 
@@ -674,16 +676,18 @@ namespace Indexator
 			for(int n=0; n<this.lvDocDirs.Items.Count;n++)
 			{
 				this.status(this.lvDocDirs.Items[n].Text);
-				// A failing folder (missing, access denied) is logged and left unchecked, and the
-				// rebuild goes on with the next folder.
+				// A failing folder (missing, access denied) is logged and unchecked, and the
+				// rebuild goes on with the next folder; the mark is kept in the row's Folder.
 				try
 				{
 					DirectoryInfo dir = new DirectoryInfo(this.lvDocDirs.Items[n].Text);
 					addFolder(dir);
 					this.lvDocDirs.Items[n].Checked=true;//ставим галочку - что индексируется
+					((Common.Folder)this.lvDocDirs.Items[n].Tag).IsIndexed=true;
 				}
 				catch(Exception e1)
 				{
+					this.lvDocDirs.Items[n].Checked=((Common.Folder)this.lvDocDirs.Items[n].Tag).IsIndexed=false;
 					Common.Log.Add(e1);
 				}
 				

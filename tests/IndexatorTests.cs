@@ -126,6 +126,7 @@ namespace Indexator.Tests
 			Assert.Equal(1, Indexes.SelectedIndex);
 			Assert.Equal(2, Rows.Items.Count);
 			Assert.Equal("/b/one", Rows.Items[0].Text);
+			Assert.Equal("первая", Rows.Items[0].SubItems[1].Text);
 			Assert.True(Rows.Items[0].Checked);
 			Assert.False(Rows.Items[1].Checked);
 			Assert.True(Get<Button>(form, "btnReindex").Enabled);
@@ -174,6 +175,7 @@ namespace Indexator.Tests
 			Assert.Equal("/docs", Rows.Items[0].Text);
 			Assert.Equal("договоры", Rows.Items[0].SubItems[1].Text);
 			Assert.Same(Rows.Items[0].Tag, ((IndexFolder)Cfg.IndexFolders[0]).DocFolders[0]);
+			Assert.True(Get<Button>(form, "btnReindex").Enabled);
 		}
 
 		[Fact]
@@ -222,12 +224,14 @@ namespace Indexator.Tests
 		{
 			string docs=Folder("docs", "a.txt", "Договор аренды");
 			string idx=Path.Combine(tmp, "idx");
-			Start(0, Index(idx, Doc(Path.Combine(tmp, "missing"), "", false), Doc(docs, "", false)));
+			Start(0, Index(idx, Doc(Path.Combine(tmp, "missing"), "", true), Doc(docs, "", false)));
 			Rebuild();
 
 			Assert.Contains("DirectoryNotFoundException", File.ReadAllText(LogFile));
 			Assert.False(Rows.Items[0].Checked);
+			Assert.False(((Common.Folder)Rows.Items[0].Tag).IsIndexed);
 			Assert.True(Rows.Items[1].Checked);
+			Assert.True(((Common.Folder)Rows.Items[1].Tag).IsIndexed);
 			using(DirectoryReader r=DirectoryReader.Open(FSDirectory.Open(idx)))
 				Assert.Equal(1, r.NumDocs);
 		}
@@ -245,9 +249,17 @@ namespace Indexator.Tests
 		}
 
 		[Fact]
-		public void DeleteIndexOfAMissingFolderFails()
+		public void DeleteIndexOfAMissingFolderKeepsItListed()
 		{
-			Assert.False(frmIndexator.DelIndex(Path.Combine(tmp, "missing")));
+			string missing=Path.Combine(tmp, "missing");
+			Assert.False(frmIndexator.DelIndex(missing));
+
+			Start(0, Index(missing, Doc("/docs", "", false)), Index("/b"));
+			Get<Button>(form, "btnDelIndex").PerformClick();
+
+			Assert.Equal(2, Indexes.Items.Count);
+			Assert.Equal(2, Cfg.IndexFolders.Count);
+			Assert.Same(Indexes.Items[0], Cfg.IndexFolders[0]);
 		}
 
 		[Fact]
