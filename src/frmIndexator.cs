@@ -524,7 +524,7 @@ namespace Indexator
 				lvDocDirs.Items.Clear();
 				btnIndex(false);
 			}
-			this.EnableAddButton(true);
+			this.EnableAddButton(cbIndex.SelectedIndex>=0);
 
 		}
 
@@ -583,6 +583,13 @@ namespace Indexator
 
 		private void frmIndexator_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
+			// The window stays open while a rebuild runs (its controls are disabled), so the
+			// writer is closed and the marks are saved.
+			if(!this.cbIndex.Enabled)
+			{
+				e.Cancel=true;
+				return;
+			}
 			// SelectedIndex is -1 when nothing is chosen, which Load later rejects as out of
 			// range.
 			cfg.LastIndexSelected=cbIndex.SelectedIndex;
@@ -646,6 +653,7 @@ namespace Indexator
 			this.btnDelIndex.Enabled=enable;
 			this.btnCreate.Enabled=enable;
 			this.toolBar1.Enabled=enable;
+			this.lvDocDirs.Enabled=enable;
 		}
 
 		private void status(string msg)
@@ -658,7 +666,7 @@ namespace Indexator
 			this.statusBar1.Text=msg;
 			// DoEvents lets the status bar repaint during the long, single-threaded rebuild;
 			// controls are disabled first so that clicks processed here cannot start a second
-			// rebuild or change the selected index.
+			// rebuild, change the selected index or the folder list.
 			Application.DoEvents();
 		}
 
@@ -668,11 +676,11 @@ namespace Indexator
 			this.bytesTotal=0;
 			this.countTotal=0;
 			this.countSkipped=0;
-			this.enableControls(false);
 			// OpenMode CREATE makes Lucene create the index, replacing any index already
 			// in that folder, so every rebuild starts empty and folders missing from the list drop
 			// out of the index; the index folder is taken from the combo box text.
 			this.indexWriter = new Lucene.Net.Index.IndexWriter(Lucene.Net.Store.FSDirectory.Open(this.cbIndex.Text), new IndexWriterConfig(Lucene.Net.Util.LuceneVersion.LUCENE_48, new RussianAnalyzer(Lucene.Net.Util.LuceneVersion.LUCENE_48)) { OpenMode=OpenMode.CREATE }); //создаем или пересоздаем индексный каталог для переиндексации
+			this.enableControls(false);
 			for(int n=0; n<this.lvDocDirs.Items.Count;n++)
 			{
 				this.status(this.lvDocDirs.Items[n].Text);
@@ -692,15 +700,21 @@ namespace Indexator
 				}
 				
 			}
-			// ForceMerge merges segments before Dispose; both must run after the loop so the writer is
-			// released even when some folders failed.
-			this.indexWriter.ForceMerge(1);
-			this.indexWriter.Dispose();
+			// ForceMerge merges segments before Dispose; both run after the loop, and the finally
+			// releases the writer and the controls even when some folders or the merge failed.
+			try
+			{
+				this.indexWriter.ForceMerge(1);
+			}
+			finally
+			{
+				this.enableControls(true);
+				this.indexWriter.Dispose();
+			}
 			this.status("Переиндексирование завершено");
 			string s="Переиндексирование завершено\nБайт = " + this.bytesTotal.ToString () +"\nФайлов " + this.countTotal+ "\nПропущено " + this.countSkipped;
 			MessageBox.Show(s);
 			this.cfg.isDirty=true;
-			this.enableControls(true);
 		}
 
 		private void addFolder(DirectoryInfo directory)
@@ -726,9 +740,18 @@ namespace Indexator
 					}
 				}
 			}
-			//Recursively handle sub directories
+			//Recursively handle sub directories; one that cannot be read is logged and skipped
 			foreach(DirectoryInfo d in directory.GetDirectories())
-				addFolder(d);
+			{
+				try
+				{
+					addFolder(d);
+				}
+				catch(Exception e)
+				{
+					Common.Log.Add(e);
+				}
+			}
 		}
 
 		private void addDocument(FileInfo fi)

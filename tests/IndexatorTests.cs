@@ -220,6 +220,20 @@ namespace Indexator.Tests
 		}
 
 		[Fact]
+		public void RebuildIndexesAFolderOfThousandsOfFiles()
+		{
+			string docs=Folder("docs");
+			for(int i=0; i<3000; i++)
+				File.WriteAllText(Path.Combine(docs, "f"+i+".txt"), "документ "+i);
+			string idx=Path.Combine(tmp, "idx");
+			Start(0, Index(idx, Doc(docs, "", false)));
+			Rebuild();
+
+			using(DirectoryReader r=DirectoryReader.Open(FSDirectory.Open(idx)))
+				Assert.Equal(3000, r.NumDocs);
+		}
+
+		[Fact]
 		public void RebuildLogsAMissingFolderAndIndexesTheRest()
 		{
 			string docs=Folder("docs", "a.txt", "Договор аренды");
