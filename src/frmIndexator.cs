@@ -562,12 +562,7 @@ namespace Indexator
 
 		private void toolBar1_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
 		{
-			string ss=(string)e.Button.Tag;
-			if(ss==null) return;
-			// Tags set in the designer are string literals, which are interned, so IsInterned
-			// returns the same string for them; a tag that is not interned yields null and matches
-			// no case.
-			switch( string.IsInterned(ss))
+			switch((string)e.Button.Tag)
 			{
 				case "Add":
 					AddNewDocDir();
