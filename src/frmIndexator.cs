@@ -515,20 +515,20 @@ namespace Indexator
 				// empty index keeps their previous state.
 				if(curIfolder.DocFolders.Count>0)
 				{
-					btnIndex(true);
+					EnableIndexButtons(true);
 					if( ! Directory.Exists(curIfolder.indexFolder.Path) ) btnRefresh.Enabled=false;
 				}
 			}
 			else
 			{
 				lvDocDirs.Items.Clear();
-				btnIndex(false);
+				EnableIndexButtons(false);
 			}
 			this.EnableAddButton(cbIndex.SelectedIndex>=0);
 
 		}
 
-		private void btnIndex(bool enable)
+		private void EnableIndexButtons(bool enable)
 		{
 			btnReindex.Enabled=enable;
 			btnRefresh.Enabled=enable;
@@ -599,7 +599,7 @@ namespace Indexator
 			ListViewItem li=lvDocDirs.Items.Add( f.fold.Path);
 			li.SubItems.Add(f.fold.Comment);
 			li.Tag=f.fold;
-			btnIndex(true);
+			EnableIndexButtons(true);
 			this.cfg.isDirty=true;
 		}
 
